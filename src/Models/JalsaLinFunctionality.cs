@@ -1,0 +1,35 @@
+namespace ChargebeeAdmin.Models
+{
+    public enum JalsaLinFunctionality
+    {
+        NBPROD,
+        COMPAMANA,
+        MARKETMANA,
+        PRODCATEG,
+        CATALOGGEN,
+        STATISTIC,
+        EXPORREPOR,
+        REFPROD,
+        ACCSHARE,
+        SUPPFORUM,
+        EMAILSUPP,
+        TELCONTACT,
+        ENGAGEMENT,
+        MAXEXPRESS,
+        CHAT,
+        RULES,
+        AMZEURCTRY,
+        CONV,
+        OMINV,
+        MAXAUTOIMP,
+        MAXSTORES,
+        INTER,
+        MAXIMPCOL,
+        FTPSOURCE,
+        MAXCUSCOL,
+        CROSSMKP,
+        MKPUBPER,
+        PREMSUP,
+        ADVALERT
+    }
+}
