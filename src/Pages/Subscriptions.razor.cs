@@ -92,11 +92,10 @@ namespace ChargebeeAdmin.Pages
 			} ;
 			// Enum.Parse throws when FunctionalityCode is null or names no JalsaLinFunctionality
 			// member. The code is null when filters were added before the functionality list
-			// loaded or the list was empty. Adding two filters with the same code throws on the
-			// duplicate dictionary key.
+			// loaded or the list was empty. Of two filters with the same code, the later one wins.
 			foreach (FunctionalityFilter filter in _searchRequest.Functionalities)
 			{
-				request.ExceededSubscriptionFilters.Add(Enum.Parse<JalsaLinFunctionality>(filter.FunctionalityCode), filter.IsExceeded);
+				request.ExceededSubscriptionFilters[Enum.Parse<JalsaLinFunctionality>(filter.FunctionalityCode)] = filter.IsExceeded;
 			}
 			GetExceededSubscriptionsRestApiResponse response =
 				await _jalsaLinService.GetExceededSubscriptionUsagesAsync(request) ;
@@ -119,7 +118,7 @@ namespace ChargebeeAdmin.Pages
 			} ;
 			foreach (FunctionalityFilter filter in _searchRequest.Functionalities)
 			{
-				request.ExceededSubscriptionFilters.Add(Enum.Parse<JalsaLinFunctionality>(filter.FunctionalityCode), filter.IsExceeded);
+				request.ExceededSubscriptionFilters[Enum.Parse<JalsaLinFunctionality>(filter.FunctionalityCode)] = filter.IsExceeded;
 			}
 			GetExceededSubscriptionsRestApiResponse response =
 				await _jalsaLinService.GetExceededSubscriptionUsagesAsync(request) ;

@@ -14,6 +14,12 @@ namespace ChargebeeAdmin.Tests
             page.WaitForAssertion(() => Assert.True(api.Bodies.Count > sent));
         }
 
+        private static void AddFunctionalityFilterTwice(IRenderedComponent<Subscriptions> page)
+        {
+            page.FindAll("button").First(button => button.TextContent.Contains("Add Functionality Filter")).Click();
+            page.FindAll("button").First(button => button.TextContent.Contains("Add Functionality Filter")).Click();
+        }
+
         [Fact]
         public async Task CrossStoreSearchSendsTheTypedIdsAndFunctionalityFilters()
         {
@@ -39,6 +45,10 @@ namespace ChargebeeAdmin.Tests
             page.Find(".mud-error-text").Click();
             Search(page, api);
             Assert.Empty((JObject)api.Bodies.Last()["ExceededSubscriptionFilters"]);
+
+            AddFunctionalityFilterTwice(page);
+            Search(page, api);
+            Assert.True(JToken.DeepEquals(new JObject { ["NBPROD"] = true }, api.Bodies.Last()["ExceededSubscriptionFilters"]));
         }
 
         [Fact]
@@ -51,12 +61,14 @@ namespace ChargebeeAdmin.Tests
             page.WaitForAssertion(() => Assert.Contains("Alba Paris", page.Markup));
 
             page.FindAll("input[type=text]")[0].Change("22222222-2222-2222-2222-222222222222");
+            AddFunctionalityFilterTwice(page);
             Search(page, api);
 
             JObject request = api.Bodies.Last();
             Assert.Equal("22222222-2222-2222-2222-222222222222", (string)request["FilterByStoreId"]);
             Assert.True((bool)request["FilterByFunctionalityStoreLevel"]);
             Assert.False((bool)request["OnlyExceeded"]);
+            Assert.True(JToken.DeepEquals(new JObject { ["NBPROD"] = true }, request["ExceededSubscriptionFilters"]));
         }
     }
 }
