@@ -14,9 +14,8 @@ namespace ChargebeeAdmin.Tests
             page.WaitForAssertion(() => Assert.True(api.Bodies.Count > sent));
         }
 
-        private static void AddFunctionalityFilterTwice(IRenderedComponent<Subscriptions> page)
+        private static void AddFunctionalityFilter(IRenderedComponent<Subscriptions> page)
         {
-            page.FindAll("button").First(button => button.TextContent.Contains("Add Functionality Filter")).Click();
             page.FindAll("button").First(button => button.TextContent.Contains("Add Functionality Filter")).Click();
         }
 
@@ -31,7 +30,7 @@ namespace ChargebeeAdmin.Tests
 
             page.FindAll("input[type=text]")[0].Change("11111111-1111-1111-1111-111111111111");
             page.FindAll("input[type=text]")[1].Change("sub_001");
-            page.FindAll("button").First(button => button.TextContent.Contains("Add Functionality Filter")).Click();
+            AddFunctionalityFilter(page);
             Assert.Equal("NBPROD", page.Find("input.mud-select-input[type=hidden]").GetAttribute("value"));
             page.FindAll("input[type=radio]")[1].Click();
             Search(page, api);
@@ -46,7 +45,8 @@ namespace ChargebeeAdmin.Tests
             Search(page, api);
             Assert.Empty((JObject)api.Bodies.Last()["ExceededSubscriptionFilters"]);
 
-            AddFunctionalityFilterTwice(page);
+            AddFunctionalityFilter(page);
+            AddFunctionalityFilter(page);
             Search(page, api);
             Assert.True(JToken.DeepEquals(new JObject { ["NBPROD"] = true }, api.Bodies.Last()["ExceededSubscriptionFilters"]));
         }
@@ -61,7 +61,8 @@ namespace ChargebeeAdmin.Tests
             page.WaitForAssertion(() => Assert.Contains("Alba Paris", page.Markup));
 
             page.FindAll("input[type=text]")[0].Change("22222222-2222-2222-2222-222222222222");
-            AddFunctionalityFilterTwice(page);
+            AddFunctionalityFilter(page);
+            AddFunctionalityFilter(page);
             Search(page, api);
 
             JObject request = api.Bodies.Last();
